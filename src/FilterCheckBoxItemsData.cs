@@ -167,7 +167,7 @@ namespace Renmevik.ViewModel.KeywordFilter
             SearchValue = m_searchString;
 
             // Checks the untrimmed value, so a whitespace-only query still counts as Searched.
-            IKeywordFilterItemsData.FilterStateEnum mode = string.IsNullOrEmpty(value) ? IKeywordFilterItemsData.FilterStateEnum.NotSearched : IKeywordFilterItemsData.FilterStateEnum.Searched;
+            IKeywordFilterItemsData.FilterStateEnum mode = string.IsNullOrEmpty(value) ? IKeywordFilterItemsData.FilterStateEnum.Unfiltered : IKeywordFilterItemsData.FilterStateEnum.Searched;
             
             if (mode == IKeywordFilterItemsData.FilterStateEnum.Searched)
             {
@@ -277,7 +277,7 @@ namespace Renmevik.ViewModel.KeywordFilter
 
         private int EvalCountOfVisibleItems()
         {
-            if (FilterState == IKeywordFilterItemsData.FilterStateEnum.NotSearched)
+            if (FilterState == IKeywordFilterItemsData.FilterStateEnum.Unfiltered)
             {
                 int count = 0;
                 int hidedLevel = 0;

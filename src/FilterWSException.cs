@@ -17,7 +17,8 @@ internal class FilterWSException : Exception
     {
         InvalidToken, //--> The token is invalid (null token aswell)
         NoAccessRights, //--> No need for a renew, the user has not -> Display access denied message
-        InternalError //--> Any other error
+        InternalError, //--> Any other error
+        Disconnected //--> The web service could not be reached
     }
     public FilterWSException(ErrorKind errorKind)
     {
