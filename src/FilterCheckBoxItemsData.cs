@@ -448,7 +448,8 @@ namespace Renmevik.ViewModel.KeywordFilter
 
         public void CopyTo(IKeywordFilterItemData[] array, int arrayIndex)
         {
-            m_kwList.CopyTo((FilterCheckBoxItemData[])array, arrayIndex);
+            foreach (var item in this)
+                array[arrayIndex++] = item;
         }
 
         public IEnumerator<IKeywordFilterItemData> GetEnumerator()

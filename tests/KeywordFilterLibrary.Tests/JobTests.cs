@@ -61,6 +61,10 @@ public class JobTests
 
         Assert.Equal(new[] { "Animals", "Animals\\Cats", "Animals\\Dogs", "Plants" }, host.Visible());
         Assert.Equal(4, host.Filter.Keywords.Count);
+        var enumerated = new List<IKeywordFilterItemData>();
+        foreach (var item in host.Filter.KeywordsInterface)
+            enumerated.Add(item);
+        Assert.Equal(enumerated, host.Filter.KeywordsInterface.ToList());
 
         host.Filter.Keywords.CollapseAll(false);
         Assert.Equal(6, host.Filter.Keywords.Count);
