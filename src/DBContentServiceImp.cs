@@ -70,7 +70,7 @@ public class DBContentServiceImp : IKeywordFilterWSClient
 
         // The request is serialized with System.Text.Json defaults, so property names go out
         // exactly as declared on the request type.
-        var response = await m_httpClient.PostAsJsonAsync("/BlazorCommonWS/GetFilteringKeyword", request).ConfigureAwait(false);
+        using var response = await m_httpClient.PostAsJsonAsync("/BlazorCommonWS/GetFilteringKeyword", request).ConfigureAwait(false);
         var status   = response.StatusCode;
 
         // Only 200 and 204 count as success; every other status, including other 2xx codes, goes

@@ -90,9 +90,9 @@ namespace Renmevik.ViewModel.KeywordFilter
                 Parent.SelectedDocKeywords.RemoveAll(elt => elt.FullPath == keyword.FullPath );
             else
                 Parent.SelectedSegKeywords.RemoveAll(elt => elt.FullPath == keyword.FullPath);
-            // May return null when no single item matches the path. The setter reentry is stopped
-            // because IsSelected is already false.
-            FindKeywordFromData(keyword).IsSelected = false;
+            // Null when no single item matches the path, and then nothing is unticked. The setter
+            // reentry is stopped because IsSelected is already false.
+            FindKeywordFromData(keyword)?.IsSelected = false;
             SelectedChanged?.Invoke();
         }
 
@@ -166,8 +166,8 @@ namespace Renmevik.ViewModel.KeywordFilter
 
             SearchValue = m_searchString;
 
-            // Checks the untrimmed value, so a whitespace-only query still counts as Searched.
-            IKeywordFilterItemsData.FilterStateEnum mode = string.IsNullOrEmpty(value) ? IKeywordFilterItemsData.FilterStateEnum.Unfiltered : IKeywordFilterItemsData.FilterStateEnum.Searched;
+            // Checks the trimmed value, so a whitespace-only query resets like an empty one.
+            IKeywordFilterItemsData.FilterStateEnum mode = string.IsNullOrEmpty(m_searchString) ? IKeywordFilterItemsData.FilterStateEnum.Unfiltered : IKeywordFilterItemsData.FilterStateEnum.Searched;
             
             if (mode == IKeywordFilterItemsData.FilterStateEnum.Searched)
             {
@@ -179,7 +179,7 @@ namespace Renmevik.ViewModel.KeywordFilter
                     item.HasChildInSearch = false;
                     lastLevelIndexes[item.Level] = i;
 
-                    string searchNormalized = StringComparer.RemoveDiacritics(value);
+                    string searchNormalized = StringComparer.RemoveDiacritics(m_searchString);
                     if (item.NormalizedValue.Contains(searchNormalized, StringComparison.InvariantCultureIgnoreCase))
                     {
                         m_visibleInSearchArray[i] = true;
@@ -212,7 +212,7 @@ namespace Renmevik.ViewModel.KeywordFilter
 
         public List<IKeywordFilterItemData> GetKeywordListWithFilter(string filter, int maxItems)
         {
-            return m_kwList.Where(item => item.Value.Contains(filter, StringComparison.InvariantCultureIgnoreCase)).ToList<IKeywordFilterItemData>();
+            return m_kwList.Where(item => item.Value.Contains(filter, StringComparison.InvariantCultureIgnoreCase)).Take(maxItems).ToList<IKeywordFilterItemData>();
         }
 
 
@@ -262,6 +262,9 @@ namespace Renmevik.ViewModel.KeywordFilter
                     }
                     index++;
                 }
+                // A search still in force is run again so that it marks the new rows.
+                if (FilterState == IKeywordFilterItemsData.FilterStateEnum.Searched)
+                    Search(m_searchString);
                 IsAllCollapse = true;
             }
             catch (Exception ex)

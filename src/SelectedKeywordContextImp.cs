@@ -40,15 +40,15 @@ public class SelectedKeywordContextImp : ISelectedKeywordContext
     /// </summary>
     public List<KeywordSelectedData> CurrentDocKeywords
     {
-        // Checkbox mode maps to the checkbox lists and drilldown mode to the drilldown lists;
-        // OrAll gives null, which the send and check methods cannot take.
+        // Checkbox mode maps to the checkbox lists; drilldown mode and OrAll map to the drilldown
+        // lists.
         get
         {
             return DocLogic switch
             {
                 IKeywordFilterService.LogicEnum.AndWithOrInSameCategory => CheckboxDocKeywords,
                 IKeywordFilterService.LogicEnum.AndAll => DrilldownDocKeywords,
-                _ => null
+                _ => DrilldownDocKeywords
             };
         }
     }
@@ -63,7 +63,7 @@ public class SelectedKeywordContextImp : ISelectedKeywordContext
             {
                 IKeywordFilterService.LogicEnum.AndWithOrInSameCategory => CheckboxSegKeywords,
                 IKeywordFilterService.LogicEnum.AndAll => DrilldownSegKeywords,
-                _ => null
+                _ => DrilldownSegKeywords
             };
         }
     }
@@ -117,7 +117,7 @@ public class SelectedKeywordContextImp : ISelectedKeywordContext
         // The callback fires only when the flag flips, not on every check.
         if (m_oldSendState != newState)
         {
-            hasContextChangedAction(newState);
+            hasContextChangedAction?.Invoke(newState);
             m_oldSendState = newState;
         }
     }

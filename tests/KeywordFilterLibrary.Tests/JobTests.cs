@@ -85,6 +85,16 @@ public class JobTests
         Assert.Equal(IKeywordFilterItemsData.FilterStateEnum.Unfiltered, host.Filter.Keywords.FilterState);
         Assert.Equal(new[] { "Animals", "Plants" }, host.Visible());
         Assert.Equal(new[] { "Animals\\Cats" }, host.Filter.Keywords.GetKeywordListWithFilter("AT", 10).Select(i => i.FullPath));
+
+        host.Filter.Keywords.Search(" érab ");
+        Assert.Equal(new[] { "Plants", "Plants\\Érable" }, host.Visible());
+        host.Filter.Keywords.Search("  ");
+        Assert.Equal(IKeywordFilterItemsData.FilterStateEnum.Unfiltered, host.Filter.Keywords.FilterState);
+
+        host.Filter.Keywords.Search("cats");
+        host.Web.Answer(Tree.Append(("Zoo\\Cats", 2)).Append(("Zoo\\Dogs", 2)).ToArray());
+        await host.Settle(() => host.Service.ChangeSecurityToken(Guid.NewGuid()));
+        Assert.Equal(new[] { "Animals", "Animals\\Cats", "Zoo", "Zoo\\Cats" }, host.Visible());
     }
 
     [Fact]
@@ -106,6 +116,12 @@ public class JobTests
         Assert.False(dogs.IsSelected);
         Assert.Empty(host.Context.CheckboxDocKeywords);
         Assert.Equal(new[] { true, false }, host.CanSend);
+
+        host.Filter.OnCanSendKeywordsChanged -= host.CanSend.Add;
+        dogs.IsSelected = true;
+        host.Filter.SetStartingKeywords(new[] { "Gone\\Path" }, Array.Empty<string>(), initTargetKeywords: true);
+        host.Filter.Keywords.RemoveSelectedKeyword(new KeywordSelectedData("Gone\\Path"));
+        Assert.Empty(host.Context.CheckboxDocKeywords);
     }
 
     [Fact]
@@ -165,6 +181,10 @@ public class JobTests
         Assert.Equal(LogicEnum.AndWithOrInSameCategory, context.SegLogic);
         Assert.Same(context.CheckboxSegKeywords, context.CurrentSegKeywords);
         Assert.Same(context.CheckboxDocKeywords, seg.Filter.SelectedDocKeywords);
+
+        context.DocLogic = LogicEnum.OrAll;
+        seg.Filter.SendKeywords();
+        Assert.Same(context.DrilldownDocKeywords, context.CurrentDocKeywords);
     }
 
     [Fact]
