@@ -40,14 +40,13 @@ public class SelectedKeywordContextImp : ISelectedKeywordContext
     /// </summary>
     public List<KeywordSelectedData> CurrentDocKeywords
     {
-        // Checkbox mode maps to the checkbox lists; drilldown mode and OrAll map to the drilldown
-        // lists.
+        // Checkbox mode maps to the checkbox lists; any other logic (drilldown mode, OrAll) maps
+        // to the drilldown lists.
         get
         {
             return DocLogic switch
             {
                 IKeywordFilterService.LogicEnum.AndWithOrInSameCategory => CheckboxDocKeywords,
-                IKeywordFilterService.LogicEnum.AndAll => DrilldownDocKeywords,
                 _ => DrilldownDocKeywords
             };
         }
@@ -62,7 +61,6 @@ public class SelectedKeywordContextImp : ISelectedKeywordContext
             return SegLogic switch
             {
                 IKeywordFilterService.LogicEnum.AndWithOrInSameCategory => CheckboxSegKeywords,
-                IKeywordFilterService.LogicEnum.AndAll => DrilldownSegKeywords,
                 _ => DrilldownSegKeywords
             };
         }
