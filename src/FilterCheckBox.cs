@@ -184,7 +184,7 @@ namespace Renmevik.ViewModel.KeywordFilter
             // Path segments are joined with a backslash, e.g. {"A","B"} becomes "A\B", to match
             // FullPath. Each matching item is toggled, so an already ticked keyword is unticked.
             foreach(string[] kw in keywords)
-                Keywords.ToggleKeywordSelection(new KeywordSelectedData(string.Join('\\', kw)));
+                Keywords.ToggleKeywordSelection(new KeywordSelectedData(string.Join(IKeywordFilterService.SEPARATOR, kw)));
             SendKeywords();
         }
 

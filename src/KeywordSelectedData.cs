@@ -21,7 +21,7 @@ public class KeywordSelectedData : IComparable<KeywordSelectedData>
         get
         {
             // We need this because we can't incorporate System.IO.Path.DirectorySeparatorChar with JS querying  
-            return FullPath!.Replace('\\', '/');
+            return FullPath!.Replace(IKeywordFilterService.SEPARATOR, '/');
         }
     }
 
