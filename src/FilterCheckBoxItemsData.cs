@@ -218,7 +218,7 @@ namespace Renmevik.ViewModel.KeywordFilter
 
         public int GetItemIndex(FilterCheckBoxItemData item)
         {
-            return m_kwList.IndexOf(item); ;
+            return m_kwList.IndexOf(item);
         }
 
         internal async Task LoadData(Func<IKeywordFilterService.KeywordServiceData, Task<IEnumerable<FilterCheckBoxItemData>>> dataEnum,
@@ -226,8 +226,6 @@ namespace Renmevik.ViewModel.KeywordFilter
         {
             try
             {
-                // Count is read before Clear, but itemCount is never used afterwards.
-                int itemCount = Count;
                 int[] lastLevelIndexes = new int[IKeywordFilterItemsData.MAX_KEYWORD_LEVEL + 1];
                 Clear();
                 // ConfigureAwait(false) may resume the rest of the load off the UI context.
@@ -257,7 +255,7 @@ namespace Renmevik.ViewModel.KeywordFilter
                                 // is visible after the load.
                                 m_kwList[lastLevelIndexes[level]].IsCollapsed = false;
                             }
-                            break; ;
+                            break;
                         }
                     }
                     index++;
