@@ -74,11 +74,8 @@ namespace Renmevik.ViewModel.KeywordFilter
 
         public FilterCheckBox(IParentMessenger parentMessenger, IServiceProvider serviceProvider)
         {
-            IKeywordFilterService? service = serviceProvider.GetService(typeof(IKeywordFilterService)) as IKeywordFilterService;
-            ISelectedKeywordContext? selectedKeywordContext = serviceProvider.GetService(typeof(ISelectedKeywordContext)) as ISelectedKeywordContext;
-
-            m_service = service;
-            m_selectedKeywordContext = selectedKeywordContext;
+            m_service = serviceProvider.GetService(typeof(IKeywordFilterService)) as IKeywordFilterService;
+            m_selectedKeywordContext = serviceProvider.GetService(typeof(ISelectedKeywordContext)) as ISelectedKeywordContext;
 
             ParentMessenger = parentMessenger;
             m_data = new FilterCheckBoxItemsData(this);
