@@ -172,6 +172,7 @@ namespace Renmevik.ViewModel.KeywordFilter
             if (mode == IKeywordFilterItemsData.FilterStateEnum.Searched)
             {
                 m_visibleInSearchArray = new BitArray(m_kwList.Count, false);
+                string searchNormalized = StringComparer.RemoveDiacritics(m_searchString);
                 for (int i = 0; i < m_kwList.Count; i++)
                 {
                     FilterCheckBoxItemData item = m_kwList[i];
@@ -179,7 +180,6 @@ namespace Renmevik.ViewModel.KeywordFilter
                     item.HasChildInSearch = false;
                     lastLevelIndexes[item.Level] = i;
 
-                    string searchNormalized = StringComparer.RemoveDiacritics(m_searchString);
                     if (item.NormalizedValue.Contains(searchNormalized, StringComparison.InvariantCultureIgnoreCase))
                     {
                         m_visibleInSearchArray[i] = true;
